@@ -102,6 +102,8 @@ namespace GUILibraryInterfaces.BaseClassContainer
         /// <summary>Re-applies the panel's localized resources for the culture.</summary>
         public virtual void ChangeUICulture(CultureInfo culture)
         {
+            if (GetType().Assembly.GetManifestResourceInfo(GetType().FullName + ".resources") == null)
+                return; // no localized resources
             ComponentResourceManager resources = new ComponentResourceManager(GetType());
             resources.ApplyResources(this, "$this", culture);
             ApplyResources(resources, Controls, culture);
