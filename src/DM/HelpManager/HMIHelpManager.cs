@@ -178,7 +178,7 @@ namespace HMIManager.HelpManager
                 if (context.Contains("HHID") && context.StartsWith("HHID", System.StringComparison.Ordinal))
                 {
                     // return the actual path of the PDF/CHM contained after '::'
-                    return context.Remove(0, 5);
+                    return context.Remove(0, 6);
                 }
             }
             return null;
