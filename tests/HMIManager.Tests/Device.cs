@@ -60,6 +60,11 @@ namespace HMIManager.Tests
         public void SetPSProperty(string attributePath, object value) { Calls.Add("SetPSProperty " + attributePath + "=" + value); }
         public void SetMessagesFromExternal(UiEventMessage[] eventMessages) { Calls.Add("SetMessagesFromExternal " + eventMessages[0].PanelId); }
         public void Release() { Calls.Add("Release"); }
+
+        public UiResponseMessage Ask(UiRequestMessage request)
+        {
+            return waitUIResponseHandler(this, sendUIRequestHandler(this, new[] { request }, null))[0];
+        }
     }
 
     /// <summary>A DTM panel that records what HMIManager and the frame ask of it.</summary>

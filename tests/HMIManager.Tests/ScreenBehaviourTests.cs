@@ -35,8 +35,13 @@ namespace HMIManager.Tests
             ((UserScreen)screen).SetPresenterProperty("PROPERTY_READ", "Unit", "bar");
             ((UserScreen)screen).SetPresenterProperty("PROPERTY_CHANGED", "Unit", "psi");
             ((IPropertyValue)screen).SetPropertyValue("Value", 5);
-            panel.AllowClosing = false;
+            panel.DisplayWarningBeforeClosing = true;
+            panel.CanBeClosed = false;
 
+            Assert.True(screen.DisplayWarningBeforeClosing);
+            Assert.False(screen.Close());
+            panel.CanBeClosed = true;
+            panel.AllowClosing = false;
             Assert.False(screen.Close());
             Assert.Same(frame, ((Control)screen).Parent);
             panel.AllowClosing = true;

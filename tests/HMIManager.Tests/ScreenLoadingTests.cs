@@ -25,6 +25,7 @@ namespace HMIManager.Tests
         {
             dtm.FunctionalProperties["Device"] = new Dictionary<string, object> { { "UNREGISTER_CLIENT#2", "b" }, { "REGISTER_CLIENT#2", "a" }, { "Unit", "bar" } };
             dtm.UserData["Dialog"] = new object[] { "Pump", 3 };
+            dtm.ExtraData["Pump/Serial"] = "SN-4711";
             IPanelLoader loader = manager;
 
             IScreen screen = loader.RetreiveUseOfScreen(Device.FunctionCall(1));
@@ -34,6 +35,8 @@ namespace HMIManager.Tests
             Assert.Same(dtm, panel.Kernel);
             Assert.Equal(new[] { "SetConfiguration <Config/>", "UNREGISTER_CLIENT=b", "REGISTER_CLIENT=a", "Unit=bar", "KERNEL=" + dtm }, panel.Calls);
             Assert.Equal(new[] { "Initialize Pump/D1/Pressure" }, panel.Presenter.Calls);
+            Assert.IsType<HelpManager.HMIHelpManager>(panel.Presenter.HelpManager);
+            Assert.Equal("SN-4711", ((GetFromExtraDataPMRsp)panel.Presenter.Ask(new GetFromExtraDataPMRqst("Device") { AttributeFullPath = "Pump/Serial" })).AttributeValue);
             Assert.Equal(new object[] { "Pump", 3 }, dialog.UserData);
         }
 
