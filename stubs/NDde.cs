@@ -7,7 +7,6 @@ namespace NDde
 {
     public class DdeException : Exception
     {
-        public DdeException(string message) : base(message) { }
     }
 }
 
@@ -33,8 +32,6 @@ namespace NDde.Client
 
         public void Execute(string command, int timeout)
         {
-            if (!IsConnected)
-                throw new DdeException("The conversation with " + service + "|" + topic + " is not open.");
             Trace.WriteLine("DDE " + service + "|" + topic + ": " + command);
         }
     }
