@@ -150,6 +150,7 @@ namespace HMIManager.Tests
             multiProc.Result = new object[] { "Cancel" };
 
             manager.Release();
+            dtm.RaiseEvent(new HMILocaleEventMessage { RequestType = "changeUICultureEvent", Value = "de-DE" });
 
             Assert.Equal(new object[] { "OK" }, dtm.DialogResults["Dialog"]);
             Assert.Equal(new[] { "SetInfo DialogResult Cancel", "Release" }, multiProc.Presenter.Calls.GetRange(1, 2));
@@ -157,6 +158,7 @@ namespace HMIManager.Tests
             Assert.Empty(dtm.RegisteredPanels);
             Assert.True(dialog.IsDisposed);
             Assert.Null(manager.GetViewByPanelId("Device"));
+            Assert.NotEqual("de-DE", Thread.CurrentThread.CurrentUICulture.Name);
         }
     }
 }
