@@ -142,6 +142,12 @@ namespace GUILibraryInterfaces.BaseClassContainer
         {
             return Controls.Count > 0;
         }
+
+        /// <summary>Removes the embedded panel from this container.</summary>
+        public override void DestroyLayout()
+        {
+            Controls.Clear();
+        }
     }
 }
 

@@ -106,6 +106,11 @@ namespace HMIManager.Tests
             Assert.Equal("Child#ReferencedPanel#1", owner.ReferencedPanelsList[second].ReferencedPanelsList[second].Id);
             Assert.False(gauge.HasChild());
             Assert.Same(gaugePanel, gaugeAgain.Controls[0]);
+
+            guiTool.ReleaseReferencedPanel("Owner", second);
+            Assert.False(second.HasChild());
+            guiTool.GetReferencedPanel("Owner", second);
+            Assert.IsType<RecordingPanel>(second.Controls[0]);
         }
     }
 }
