@@ -58,7 +58,7 @@ namespace HMIManager.Tests
         public void Initialize(Dictionary<WidgetProperty, string> psProperties) { Calls.Add("Initialize " + string.Join(",", psProperties.Values)); }
         public void SetInfo(string infoName, object[] info) { Calls.Add("SetInfo " + infoName + " " + string.Join(",", info)); }
         public void SetPSProperty(string attributePath, object value) { Calls.Add("SetPSProperty " + attributePath + "=" + value); }
-        public void SetMessagesFromExternal(UiEventMessage[] eventMessages) { Calls.Add("SetMessagesFromExternal " + eventMessages[0].PanelId); }
+        public void SetMessagesFromExternal(UiEventMessage[] eventMessages) { Calls.Add("SetMessagesFromExternal " + string.Join(",", System.Array.ConvertAll(eventMessages, m => m.PanelId))); }
         public void Release() { Calls.Add("Release"); }
 
         public UiResponseMessage Ask(UiRequestMessage request)

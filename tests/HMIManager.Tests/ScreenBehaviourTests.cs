@@ -65,7 +65,7 @@ namespace HMIManager.Tests
         {
             panel.ChangeValue(7);
             dtm.RaiseEvent(new NotificationLinkedPropertyChanged { PanelId = "Device", PropertyName = "Pump/D1/Pressure", PropertyValue = 9 });
-            dtm.RaiseEvent(new OnAsyncActionEvent { PanelId = "Device" });
+            dtm.RaiseEvent(new OnAsyncActionEvent { PanelId = "Device" }, new OnAsyncActionEvent { PanelId = "Dialog" });
 
             Assert.Equal(9, panel.GetPropertyValue("Value"));
             Assert.Equal(new[] { "SetPSProperty {moduleId}/{domainId}/Pressure=7", "SetMessagesFromExternal Device" }, panel.Presenter.Calls.GetRange(1, 2));
@@ -78,6 +78,7 @@ namespace HMIManager.Tests
             dtm.Services["Read"] = () => new object[] { 43 };
 
             panel.Button.Run("Start", new ActionProperty { ActionType = ActionType.Sync, SynchronousServiceId = "Compute" });
+            panel.Button.Run("Measure", new ActionProperty { ActionType = ActionType.Async, SynchronousServiceId = "Compute" });
             panel.Button.Run("Measure", new ActionProperty { ActionType = ActionType.Async, SynchronousServiceId = "Compute", AsynchronousServiceId = "Read" });
             panel.Button.Run("Idle", new ActionProperty { ActionType = ActionType.Sync });
 

@@ -41,10 +41,11 @@ namespace HMIManager.Tests
         }
 
         [Fact]
-        public void FunctionCallWithoutFunctionIdThrowsAndANonMultiProcPanelOfAMultiProcDtmGivesNull()
+        public void FunctionCallWithoutFunctionIdThrowsAndAnUnknownFunctionOrANonMultiProcPanelOfAMultiProcDtmGivesNull()
         {
             Exception error = Assert.Throws<Exception>(() => manager.RetreiveUseOfScreen("<FDTFunctionCall functionId=\"1\"/>"));
             Assert.StartsWith("Unable to extract the functionId", error.Message);
+            Assert.Null(manager.RetreiveUseOfScreen(Device.FunctionCall(9)));
 
             dtm.IsMultiProc = true;
             Assert.Null(new Manager.HMIManager(dtm).RetreiveUseOfScreen(Device.FunctionCall(1)));
@@ -61,6 +62,7 @@ namespace HMIManager.Tests
             Assert.Same(manager.GetViewByPanelId("Dialog"), manager.GetViewByPanelId("Dialog"));
             Assert.Same(((Control)screen).Controls[0], manager.GetPanel("Dialog"));
             Assert.Null(manager.GetPanel("Unknown"));
+            Assert.Null(manager.RetreiveUseOfScreenByPanelId("Unknown"));
         }
 
         [Fact]

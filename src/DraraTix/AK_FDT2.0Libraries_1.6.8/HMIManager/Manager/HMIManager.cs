@@ -98,7 +98,7 @@ namespace HMIManager.Manager
             string functionId = ExtractFunctionId(functionCallBufferXml);
 
             ScreenData screenData = SetViewByFunctionId(functionId);
-            if (screenData.MultiProcSupported || !isMultiProcSupportedDtm)
+            if (screenData != null && (screenData.MultiProcSupported || !isMultiProcSupportedDtm))
             {
                 result = CreateScreen(screenData);
             }
@@ -143,7 +143,7 @@ namespace HMIManager.Manager
         {
             IDomainScreen screen = null;
 
-            if (screenData.Panel == null)
+            if (screenData != null && screenData.Panel == null)
                 screen = new GUIUserScreen(GetViewToDisplay(screenData));
 
             return screen;
@@ -292,6 +292,8 @@ namespace HMIManager.Manager
             int functionId;
             int.TryParse(strFunctionId, out functionId);
             RegisterViewRsp registerViewRsp = GetRegisteredView(functionId, String.Empty);
+            if (registerViewRsp == null)
+                return null;
 
             if (screensCollection.GetScreenData(registerViewRsp.PanelId) == null)
             {
@@ -606,14 +608,16 @@ namespace HMIManager.Manager
             }
             else if (action.ActionType == GUILibraryInterfaces.Common.ActionType.Async)
             {
-                actionLaunchers.Add(eventName, widgetActions);
+                actionLaunchers[eventName] = widgetActions;
                 ExecuteAsyncAction(eventName, action, null);
             }
         }
 
         public void OnEventAsyncExecuteActionFinished(OnAsyncActionEvent eventMessage)
         {
-            IActionsControl widgetParams = actionLaunchers[eventMessage.EventTrigger];
+            IActionsControl widgetParams;
+            if (!actionLaunchers.TryGetValue(eventMessage.EventTrigger, out widgetParams))
+                return; // a launch of the same event that was already notified
             actionLaunchers.Remove(eventMessage.EventTrigger);
 
             PanelContainer parentPanel = FindParentPanelContainer((Control)widgetParams);
@@ -889,7 +893,7 @@ namespace HMIManager.Manager
                         }
                         else
                         {
-                            screenData.Presenter.SetMessagesFromExternal(eventMessages);
+                            screenData.Presenter.SetMessagesFromExternal(new KernelInterfaces.Techno.UiEventMessage[] { eventMessage });
                         }
                     }
                 }
