@@ -1,6 +1,8 @@
 using System.Diagnostics;
 using System.Windows.Forms;
 
+using CommonDomain.HelpManager.Common;
+
 using GUILibraryInterfaces.Architecture;
 using IHelpManager = GUILibraryInterfaces.Architecture.IHelpManager;
 
@@ -43,10 +45,10 @@ namespace HMIManager.HelpManager
             {
                 switch (helpContextValues.NavigationType)
                 {
-                    case 0:
+                    case (int)Constants._NAVIGATION_TYPE_TOPICID:
                         Help.ShowHelp(null, helpContextValues.FilePath, HelpNavigator.TopicId, helpContextValues.Context);
                         break;
-                    case 1:
+                    case (int)Constants._NAVIGATION_TYPE_TOPIC:
                         Help.ShowHelp(null, helpContextValues.FilePath, helpContextValues.Context);
                         break;
                 }
@@ -60,8 +62,8 @@ namespace HMIManager.HelpManager
                 {
                     switch (helpContextValues.NavigationType)
                     {
-                        case 3: pdfHelper.OpenPageNo(helpContextValues.FilePath, helpContextValues.Context); break;
-                        case 2: pdfHelper.OpenNamedDest(helpContextValues.FilePath, helpContextValues.Context); break;
+                        case (int)Constants._NAVIGATION_TYPE_PAGENO: pdfHelper.OpenPageNo(helpContextValues.FilePath, helpContextValues.Context); break;
+                        case (int)Constants._NAVIGATION_TYPE_NAMEDDEST: pdfHelper.OpenNamedDest(helpContextValues.FilePath, helpContextValues.Context); break;
                     }
                 }
                 catch (System.Exception ex)
@@ -93,10 +95,10 @@ namespace HMIManager.HelpManager
             {
                 switch (helpContextValues.NavigationType)
                 {
-                    case 0:
+                    case (int)Constants._NAVIGATION_TYPE_TOPICID:
                         Help.ShowHelp(control, helpContextValues.FilePath, HelpNavigator.TopicId, helpContextValues.Context);
                         break;
-                    case 1:
+                    case (int)Constants._NAVIGATION_TYPE_TOPIC:
                         Help.ShowHelp(control, helpContextValues.FilePath, helpContextValues.Context);
                         break;
                 }
@@ -109,8 +111,8 @@ namespace HMIManager.HelpManager
                 {
                     switch (helpContextValues.NavigationType)
                     {
-                        case 3: pdfHelper.OpenPageNo(helpContextValues.FilePath, helpContextValues.Context); break;
-                        case 2: pdfHelper.OpenNamedDest(helpContextValues.FilePath, helpContextValues.Context); break;
+                        case (int)Constants._NAVIGATION_TYPE_PAGENO: pdfHelper.OpenPageNo(helpContextValues.FilePath, helpContextValues.Context); break;
+                        case (int)Constants._NAVIGATION_TYPE_NAMEDDEST: pdfHelper.OpenNamedDest(helpContextValues.FilePath, helpContextValues.Context); break;
                     }
                 }
                 catch (System.Exception ex)
@@ -140,10 +142,10 @@ namespace HMIManager.HelpManager
             {
                 switch (helpContextValues.NavigationType)
                 {
-                    case 0:
+                    case (int)Constants._NAVIGATION_TYPE_TOPICID:
                         Help.ShowHelp(control, helpContextValues.FilePath, HelpNavigator.TopicId, helpContextValues.Context);
                         break;
-                    case 1:
+                    case (int)Constants._NAVIGATION_TYPE_TOPIC:
                         Help.ShowHelp(control, helpContextValues.FilePath, helpContextValues.Context);
                         break;
                 }
@@ -157,8 +159,8 @@ namespace HMIManager.HelpManager
                 {
                     switch (helpContextValues.NavigationType)
                     {
-                        case 3: pdfHelper.OpenPageNo(helpContextValues.FilePath, helpContextValues.Context); break;
-                        case 2: pdfHelper.OpenNamedDest(helpContextValues.FilePath, helpContextValues.Context); break;
+                        case (int)Constants._NAVIGATION_TYPE_PAGENO: pdfHelper.OpenPageNo(helpContextValues.FilePath, helpContextValues.Context); break;
+                        case (int)Constants._NAVIGATION_TYPE_NAMEDDEST: pdfHelper.OpenNamedDest(helpContextValues.FilePath, helpContextValues.Context); break;
                     }
                 }
                 catch (System.Exception ex)

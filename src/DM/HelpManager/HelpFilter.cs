@@ -7,12 +7,13 @@ using GUILibraryInterfaces.Architecture;
 using GUILibraryInterfaces.BaseClassContainer;
 using GUILibraryInterfaces.DialogBox;
 using GUILibraryInterfaces.FunctionalPanel;
+using CommonDomain.HelpManager.Common;
 
 namespace HMIManager.HelpManager
 {
     public class HelpFilter : IMessageFilter
     {
-        private readonly IntPtr _F1_KEY = new IntPtr(112);
+        private readonly IntPtr _F1_KEY = new IntPtr((int)Keys.F1);
        
         public event ActionEventHandler DisplayHelpEvents;
 
@@ -28,7 +29,7 @@ namespace HMIManager.HelpManager
 
             switch (windowsMessages)
             {
-                case 0x0100:// WM_KEYDOWN
+                case (int)Constants.WindowsMessages.WM_KEYDOWN:
                     if (m.WParam == _F1_KEY)
                     {
                         IntPtr windowsHandle = m.HWnd;
