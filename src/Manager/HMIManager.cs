@@ -201,7 +201,7 @@ namespace HMIManager.Manager
             //We only create a new instance of it.
             PanelContainer rootPanel = (PanelContainer)Tools.Reflection.Load.InstanciateByReflection(screenData.Assembly, screenData.FullTypeName);
             screenData.Panel = rootPanel;
-            screenData.Panel.Tag = GetHelpContextByPanelId(screenData.Id) + screenData.Panel.Tag; ;
+            screenData.Panel.Tag = GetHelpContextByPanelId(screenData.Id) + screenData.Panel.Tag;
                  
             if( screenData.Panel is FunctionalPanel )
             {
@@ -263,14 +263,12 @@ namespace HMIManager.Manager
             {
                 RegisterViewRsp registerViewRsp = GetRegisteredView(-1, panelId);
 
-                PanelContainer panelContainer = null;
-
                 if (registerViewRsp != null)
                 {
                     ScreenData newScreenData = new ScreenData(registerViewRsp.OwnerUIModule, registerViewRsp.PanelId,
                                                               registerViewRsp.IsMultiProcPanel, GetAssemblyPath(registerViewRsp.AssemblyPath),
                                                               registerViewRsp.PanelFullNameType, registerViewRsp.IsDialogBox, registerViewRsp.IsEnabled, registerViewRsp.Visible, 
-                                                              registerViewRsp.Configuration, panelContainer, null, this);
+                                                              registerViewRsp.Configuration, null, null, this);
                     screensCollection.Add(newScreenData.OwnerUIModule, newScreenData);
                     screenData = newScreenData;
                 }
@@ -298,13 +296,12 @@ namespace HMIManager.Manager
             if (screensCollection.GetScreenData(registerViewRsp.PanelId) == null)
             {
                 binDirectoryPath = registerViewRsp.BinaryPath;
-                PanelContainer panelContainer = null;
                 dtmDomainId = registerViewRsp.DomainId;
 
                 ScreenData newScreenData = new ScreenData(registerViewRsp.OwnerUIModule, registerViewRsp.PanelId,
 																registerViewRsp.IsMultiProcPanel, GetAssemblyPath(registerViewRsp.AssemblyPath),
                     registerViewRsp.PanelFullNameType, registerViewRsp.IsDialogBox, registerViewRsp.IsEnabled, registerViewRsp.Visible,
-                    registerViewRsp.Configuration, panelContainer, null, this);
+                    registerViewRsp.Configuration, null, null, this);
 
                 screensCollection.Add(newScreenData.OwnerUIModule, newScreenData);
                 screenData = newScreenData;
@@ -755,8 +752,7 @@ namespace HMIManager.Manager
 
         public void ParseReferencedPanelContainer(ScreenData rootPanel, ReferencedPanelContainer referencedPanelContainer)
         {
-            ReferencedPanelContainer panelContainer = referencedPanelContainer;
-			string panelId = panelContainer.PSReferencedPanelId.identifierPanel;
+			string panelId = referencedPanelContainer.PSReferencedPanelId.identifierPanel;
 
             ScreenData childPanelData = LoadPanelData(panelId);
             
@@ -798,10 +794,10 @@ namespace HMIManager.Manager
                 childPanel.Panel.Dock = DockStyle.Fill;
                 childPanel.Panel.Margin = Padding.Empty;
 
-                if (panelContainer.Controls.Count == 0)
+                if (referencedPanelContainer.Controls.Count == 0)
                 {
-                    panelContainer.Size = childPanel.Panel.Size;
-                    panelContainer.Controls.Add(childPanel.Panel);
+                    referencedPanelContainer.Size = childPanel.Panel.Size;
+                    referencedPanelContainer.Controls.Add(childPanel.Panel);
                 }
                 else
                 {

@@ -79,7 +79,7 @@ namespace HMIManager.HelpManager
            string adobeVersion = string.Empty;
             try 
             {
-               RegistryKey adobeKey = null; ;
+               RegistryKey adobeKey = null;
                string softwareKey = ApplicationInformation.Is64Bit() ? @"SOFTWARE\Wow6432Node" : @"SOFTWARE\";
                RegistryKey AcrobatKey = Registry.LocalMachine.OpenSubKey(softwareKey).OpenSubKey("Adobe");
                if(AcrobatKey !=null)
