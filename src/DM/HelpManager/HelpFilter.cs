@@ -144,8 +144,8 @@ namespace HMIManager.HelpManager
 
         private string SetDisplayHelpParams(string TagValue)
         {
-            string[] HelpContext = TagValue.Split(';');
-            foreach (string context in HelpContext)
+            string[] helpContexts = TagValue.Split(';');
+            foreach (string context in helpContexts)
             {
                 // We have found the 'HHID::'
                 if (context.Contains("HHID") && context.StartsWith("HHID", StringComparison.Ordinal))
